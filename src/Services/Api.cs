@@ -12,7 +12,7 @@ namespace GardaTo.Launcher.Services
     public static class Api
     {
         public static readonly Version CurrentVersion = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version;
-        public const string BaseUrl = "https://gardato.example";
+        public static string BaseUrl => Environment.GetEnvironmentVariable("GARDATO_SITE") ?? "https://gardato.example";
         public const string WhatsappUrl = "https://chat.whatsapp.com/ExampleInviteCode";
         public const string DiscordUrl = "https://discord.gg/ExampleInvite";
 
