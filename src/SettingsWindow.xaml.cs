@@ -88,7 +88,7 @@ namespace GardaTo.Launcher
             _s.Sound = SoundBox.IsChecked == true;
             _s.Music = MusicBox.IsChecked == true;
             _s.Volume = (int)VolumeSlider.Value;
-            _s.Save();                                              // throws on failure → message in Ok_Click
+            _s.Save();                                              // throws on failure → message in the click handlers
             if (LanguageBox.SelectedItem is LanguageOption chosen) Services.Lang.Set(chosen.Code);
         }
 
@@ -100,9 +100,8 @@ namespace GardaTo.Launcher
 
         private void FullCheck_Click(object sender, RoutedEventArgs e)
         {
-            Save();
-            RequestedFullCheck = true;
-            DialogResult = true;
+            try { Save(); RequestedFullCheck = true; DialogResult = true; }
+            catch (Exception ex) { MessageBox.Show(this, Services.Lang.F("set_save_failed", ex.Message), "GardaTo", MessageBoxButton.OK, MessageBoxImage.Error); }
         }
 
         private void Cancel_Click(object sender, RoutedEventArgs e)
