@@ -63,7 +63,7 @@ namespace GardaTo.Launcher
             {
                 Code = r.Code,
                 Label = r.Width + " x " + r.Height
-                      + (r.Width == sw && r.Height == sh ? "  (" + Services.Lang.T("set_native") + ")" : r.Item4 != "" ? "  (" + r.Item4 + ")" : "")
+                      + (r.Width == sw && r.Height == sh ? "  (" + Services.Lang.T("set_native") + ")" : r.Note != "" ? "  (" + r.Note + ")" : "")
             }).ToList();
             ResolutionBox.ItemsSource = modes;
             ResolutionBox.SelectedItem = modes.FirstOrDefault(o => o.Code == resolution) ?? modes.First(o => o.Code == GameSettings.BestFit());

@@ -50,8 +50,8 @@ namespace GardaTo.Launcher.Services
             "Volume=" + Volume
         });
 
-        /// <summary>The modes the game offers; the last item is a short note shown beside the mode, "" for none.</summary>
-        public static (int Code, int Width, int Height, string)[] Available() => new[]
+        /// <summary>The modes the game offers; Note is shown beside the mode, "" for none.</summary>
+        public static (int Code, int Width, int Height, string Note)[] Available() => new[]
         {
             (0, 800, 600, ""), (1, 1024, 768, ""), (2, 1280, 720, "HD"), (3, 1366, 768, ""), (4, 1600, 900, ""), (5, 1920, 1080, "Full HD")
         };
